@@ -47,8 +47,8 @@ namespace Minecraft_Launcher
                             Main.DownloadList.Add(downloadID, new string[] { "https://libraries.minecraft.net/" + file.Replace("\\", "/"), "\\libraries\\" + file }); downloadID++; numFiles++;
                             Main.DownloadList.Add(downloadID, new string[] { "https://libraries.minecraft.net/" + file.Replace("\\", "/") + ".sha1", "\\libraries\\" + file + ".sha" }); downloadID++; numFiles++;
                         }
-                        i++;
                     }
+                    i++;
                 }
                 // Natives are checked only once every library is present.
                 if (badFiles)
@@ -66,8 +66,8 @@ namespace Minecraft_Launcher
                             Main.DownloadList.Add(downloadID, new string[] { "https://libraries.minecraft.net/" + file.Replace("\\", "/"), "\\libraries\\" + file }); downloadID++; numFiles++;
                             Main.DownloadList.Add(downloadID, new string[] { "https://libraries.minecraft.net/" + file.Replace("\\", "/") + ".sha1", "\\libraries\\" + file + ".sha" }); downloadID++; numFiles++;
                         }
-                        i++;
                     }
+                    i++;
                 }
                 if (badFiles)
                 {

@@ -69,7 +69,7 @@ namespace Minecraft_Launcher
                         {
                             // Keeps only the folder name, e.g. "<startup>\versions\1.7.10" becomes
                             // "1.7.10", which must equal the id exactly, case included.
-                            checkinstall = folders.Replace(exePath + @"\versions\", "");
+                            checkinstall = Path.GetFileName(folders);
 
                             if (checkinstall.ToString().Equals((ver.id.ToString())))
                             {

@@ -66,7 +66,7 @@ namespace Minecraft_Launcher
                     {
                         foreach (string path2 in directories)
                         {
-                            string b = path2.Replace(exePath + "\\versions\\", "");
+                            string b = Path.GetFileName(path2);
                             bool flag3 = b.Equals(modpack.id.ToString());
                             if (flag3)
                             {

@@ -43,8 +43,7 @@ namespace Minecraft_Launcher
             }
             else
             {
-                // The file name already ends in ".json".
-                DialogResult res = MessageBox.Show("Try download new mod list update", "File not found: "+modversion+".json!", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                DialogResult res = MessageBox.Show("Try download new mod list update", "File not found: "+modversion+"!", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (res == DialogResult.Yes)
                 {
                     System.Collections.Generic.Dictionary<int, string[]> downloadfile = new System.Collections.Generic.Dictionary<int, string[]>();
