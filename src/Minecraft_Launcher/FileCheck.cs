@@ -13,7 +13,7 @@ namespace Minecraft_Launcher
 
         /// <summary>
         /// Returns the next download stage: 0 for libraries, 3 for natives, 1 for the asset index,
-        /// 2 for asset objects and 4 when nothing was queued or an error was swallowed.
+        /// 2 for asset objects, 4 when nothing was queued and -1 when an error stopped the check.
         /// </summary>
         public int getFiles(String versionJson)
         {
@@ -106,10 +106,10 @@ namespace Minecraft_Launcher
                         MessageBox.Show("Assets index missing.");
                     }
                 }
-                catch { }
+                catch { return -1; }
             }
             catch (Exception)
-            { }
+            { return -1; }
             return 4;
         }
     }

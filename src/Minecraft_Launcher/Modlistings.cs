@@ -90,9 +90,8 @@ namespace Minecraft_Launcher
                     row["Name"] = mod.name;
                     row["Description"] = mod.desc;
                     var Dependencie = "";
-                    // A mod without a dependencies or versions array throws here, stopping the
-                    // listing at that mod.
-                    foreach (var link in mod.dependencies)
+                    // A mod without a dependencies or versions array gets an empty cell.
+                    foreach (var link in mod.dependencies ?? new string[0])
                     {
                         // Each entry gets a trailing separator, e.g. ["a","b"] gives "a, b, ".
                         Dependencie = Dependencie + link + ", ";
@@ -100,7 +99,7 @@ namespace Minecraft_Launcher
                     row["Dependencies"] = Dependencie;
 
                     var Version = "";
-                    foreach (var ver in mod.versions)
+                    foreach (var ver in mod.versions ?? new string[0])
                     {
                         Version = Version + ver + ", ";
                     }
