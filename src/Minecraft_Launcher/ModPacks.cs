@@ -11,33 +11,29 @@ namespace Minecraft_Launcher
     {
         public static string exePath = Application.StartupPath;
 
-        public static System.Data.DataTable CreateSource()
+        public static DataTable CreateSource()
         {
-            bool flag = File.Exists(exePath + "\\modpacks.json");
-            System.Data.DataTable result;
-            if (flag)
+            if (File.Exists(exePath + "\\modpacks.json"))
             {
-                result = ModPacks.modpack();
+                return modpack();
             }
             else
             {
                 DialogResult dialogResult = MessageBox.Show("Try download new modpack list update", "File not found: modpacks.json!", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                bool flag2 = dialogResult == DialogResult.Yes;
-                if (flag2)
+                if (dialogResult == DialogResult.Yes)
                 {
                     Dictionary<int, string[]> dictionary = new Dictionary<int, string[]>();
                     dictionary.Add(0, new string[] { "http://modpacks.example/launcher/modpacks.json", "\\modpacks.json" });
                     Downloader downloader = new Downloader(dictionary, exePath, "", "", 4, false, false);
                     downloader.ShowDialog();
                 }
-                result = ModPacks.modpack();
+                return modpack();
             }
-            return result;
         }
 
-        public static System.Data.DataTable modpack()
+        public static DataTable modpack()
         {
-            System.Data.DataTable dataTable = new System.Data.DataTable();
+            DataTable dataTable = new DataTable();
             dataTable.Columns.Add("Installed", typeof(string));
             dataTable.Columns.Add("Name", typeof(string));
             dataTable.Columns.Add("BaseType", typeof(string));
@@ -47,13 +43,11 @@ namespace Minecraft_Launcher
             dataTable.Columns.Add("Size", typeof(string));
             dataTable.Columns.Add("Url", typeof(string));
             dataTable.Columns.Add("ReleaseTime", typeof(DateTime));
-            System.Data.DataTable result;
             try
             {
                 string json = File.ReadAllText(exePath + "\\modpacks.json");
                 dynamic obj = Newtonsoft.Json.JsonConvert.DeserializeObject(json);
-                bool flag = !Directory.Exists(exePath + "\\versions");
-                if (flag)
+                if (!Directory.Exists(exePath + "\\versions"))
                 {
                     Directory.CreateDirectory(exePath + "\\versions");
                 }
@@ -61,22 +55,19 @@ namespace Minecraft_Launcher
                 foreach (var modpack in obj.modpacks135)
                 {
                     DataRow dataRow = dataTable.NewRow();
-                    bool flag2 = Directory.GetDirectories(exePath + "\\versions").Length > 0;
-                    if (flag2)
+                    if (Directory.GetDirectories(exePath + "\\versions").Length > 0)
                     {
-                        foreach (string path2 in directories)
+                        foreach (string directory in directories)
                         {
-                            string b = Path.GetFileName(path2);
-                            bool flag3 = b.Equals(modpack.id.ToString());
-                            if (flag3)
+                            string folderName = Path.GetFileName(directory);
+                            if (folderName.Equals(modpack.id.ToString()))
                             {
                                 dataRow["Installed"] = "✓";
                                 break;
                             }
-                            foreach (string str in Main.JavaPortableFound)
+                            foreach (string foundId in Main.JavaPortableFound)
                             {
-                                bool flag4 = str.Equals(modpack.id.ToString());
-                                if (flag4)
+                                if (foundId.Equals(modpack.id.ToString()))
                                 {
                                     dataRow["Installed"] = "✓";
                                     break;
@@ -108,14 +99,13 @@ namespace Minecraft_Launcher
                         dataTable.Rows.Add(dataRow);
                     }
                 }
-                result = dataTable;
+                return dataTable;
             }
             catch (Exception ex)
             {
                 MessageBox.Show("Error 2640: " + ex.ToString());
-                result = dataTable;
+                return dataTable;
             }
-            return result;
         }
     }
 }
