@@ -64,14 +64,14 @@ namespace Minecraft_Launcher
                     // The folder list is read again for every version entry.
                     if (Directory.GetDirectories(exePath + @"\versions").Length > 0)
                     {
-                        var checkbox = Directory.GetDirectories(exePath + @"\versions");
-                        foreach (var folders in checkbox)
+                        var directories = Directory.GetDirectories(exePath + @"\versions");
+                        foreach (var directory in directories)
                         {
                             // Keeps only the folder name, e.g. "<startup>\versions\1.7.10" becomes
                             // "1.7.10", which must equal the id exactly, case included.
-                            checkinstall = Path.GetFileName(folders);
+                            checkinstall = Path.GetFileName(directory);
 
-                            if (checkinstall.ToString().Equals((ver.id.ToString())))
+                            if (checkinstall.Equals(ver.id.ToString()))
                             {
                                 row["Installed"] = "✓";
                                 // Stops at the match so a later folder cannot overwrite the tick
