@@ -23,7 +23,7 @@ namespace Minecraft_Launcher
                 if (File.Exists(versionJson))
                     Main.versionData = JsonLoader.getVersionData(versionJson);
             }
-            catch (Exception ex) { var s = ex.Message; }
+            catch (Exception) { }
             Boolean badFiles = false;
             var assetsFilePath = Main.exePath + "\\assets\\indexes\\" + Main.versionData["assets"][0] + ".json";
             int downloadID = 0;
@@ -83,7 +83,7 @@ namespace Minecraft_Launcher
                         downloadID++;
                         return 1;
                     }
-                    catch (Exception ex) { var s = ex.Message; }
+                    catch (Exception) { }
                 }
                 try
                 {

@@ -72,10 +72,10 @@ namespace Minecraft_Launcher
                 Modlisting = JsonConvert.DeserializeObject<List<Mods>>(json);
                 // Parsed a second time into an array; both copies come from the same text, so
                 // order matches.
-                Mods[] x = JsonConvert.DeserializeObject<Mods[]>(json);
+                Mods[] mods = JsonConvert.DeserializeObject<Mods[]>(json);
                 // The ID is the row's position, matching the same mod's index in Modlisting.
                 int id = 0;
-                foreach (var mod in x)
+                foreach (var mod in mods)
                 {
                     DataRow row = table.NewRow();
 
